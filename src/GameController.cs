@@ -1514,8 +1514,8 @@ public class GameController : MonoBehaviour, LevelInfo
 			}
 			else if (leftBall == null && rightBall == null)
 			{
-				// When both are free the farther one is picked, as the comparison is written.
-				if (Mathf.Abs(contactLeftPosition.x - bubblePosition.x) > Mathf.Abs(bubblePosition.x - contactRightPosition.x))
+				// When both are free the nearer one is picked.
+				if (Mathf.Abs(contactLeftPosition.x - bubblePosition.x) < Mathf.Abs(bubblePosition.x - contactRightPosition.x))
 				{
 					m_newBubble.transform.position = contactLeftPosition;
 				}

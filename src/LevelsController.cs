@@ -304,9 +304,9 @@ public class LevelsController : MonoBehaviour {
 				
 				for (int i = 0; i < buttons.Length; i++) {
 					
-					// The button is matched by name, so two buttons tagged "Button" with the same
-					// name resolve to the first found.
-					if(hit.transform.name == buttons[i].name) {
+					// The button is matched as the object hit, since both level groups hold
+					// buttons of the same names.
+					if(hit.transform.gameObject == buttons[i]) {
 						
 						buttons[i].GetComponent<ButtonState>().TouchDown();
 						m_button = buttons[i];
@@ -412,8 +412,6 @@ public class LevelsController : MonoBehaviour {
 		for (int i = 0; i < buttons.Length; i++) {
 			
 			buttons[i].GetComponent<ButtonState>().TouchUp();
-			// The break makes this reset only the first button found.
-			break;
 		}
 	}
 	

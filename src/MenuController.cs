@@ -79,9 +79,8 @@ public class MenuController : MonoBehaviour {
 		}
 		
 		
-		// Reads m_customAds without a null check, so a scene without a TGCustomAds object throws
-		// here.
-		if (m_customAds.m_fullScreenAdsController.m_bAdsDisplaying) {
+		// The ads object is optional, as in Start.
+		if (m_customAds != null && m_customAds.m_fullScreenAdsController.m_bAdsDisplaying) {
 			return;
 		}
 		

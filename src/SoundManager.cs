@@ -1,0 +1,16 @@
+/// <summary>
+/// The sound setting, kept in the preferences; sound is on until it is first set.
+/// </summary>
+public class SoundManager {
+	
+	public static bool IsSoundEnabled() {
+		
+		return PreviewLabs.PlayerPrefs.GetInt("SoundEnabled", 1) == 1;
+	}
+	
+	public static void SetSoundEnabled(bool bEnabled) {
+		
+		PreviewLabs.PlayerPrefs.SetInt("SoundEnabled", bEnabled ? 1 : 0);
+		PreviewLabs.PlayerPrefs.Flush();
+	}
+}
