@@ -773,7 +773,7 @@ public class GameController : MonoBehaviour, LevelInfo
 					float step = (Time.time - startTime) / (0.1f);
 					if (step > 1.0f)
 					{
-						break;
+						step = 1.0f;
 					}
 					m_newBubble.transform.position = Vector3.Lerp (startPos, 
 																	pathGo, 
@@ -817,7 +817,7 @@ public class GameController : MonoBehaviour, LevelInfo
 					float step = (Time.time - startTime) / (0.1f);
 					if (step > 1.0f)
 					{
-						break;
+						step = 1.0f;
 					}
 					
 					m_newBubble.transform.position = Vector3.Lerp (startPos, 
@@ -858,7 +858,7 @@ public class GameController : MonoBehaviour, LevelInfo
 					float step = (Time.time - startTime) / (0.1f);
 					if (step > 1.0f)
 					{
-						break;
+						step = 1.0f;
 					}
 					
 					m_newBubble.transform.position = Vector3.Lerp (startPos, 

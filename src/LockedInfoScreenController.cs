@@ -11,6 +11,7 @@ public class LockedInfoScreenController : MonoBehaviour {
 	void Update () {
 
 		if (Input.GetKeyDown(KeyCode.Escape)) {
+			GameObject.FindGameObjectWithTag("LevelsController").GetComponent<LevelsController>().ContinueFromPausedState();
 			Object.DestroyObject(this.gameObject);
 			
 		}
