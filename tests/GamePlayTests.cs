@@ -36,6 +36,16 @@ public class GamePlayTests : Play
 	}
 
 	[Fact]
+	public void ShotBouncesOffBothWallsOnItsWayToTheField()
+	{
+		Level(904, TopRow(1));
+		Bubble shot = Shot();
+		shot.m_type = 0;
+		Run("tap -3.5 -3.5", "wait 1");
+		Assert.Equal(new Vector3(2, 3.6f, 0), shot.transform.position);
+	}
+
+	[Fact]
 	public void WhatNoLongerHangsFromTheTopRowFalls()
 	{
 		Level(902, ":Bubble:0,-0.25,3,0:Bubble:1,0.25,3,0:Bubble:2,-0.5,2.5,0:Bubble:0,0,2.5,0:Bubble:2,0.5,2.5,0");

@@ -39,8 +39,8 @@ public class MenuTests : Play
 		Assert.False(Exists("RatingScreen(Clone)"));
 		Run("tap HelpButton", "tap CloseButton", "wait 0.2");
 		Assert.False(Exists("HelpScreen(Clone)"));
-		Run("key Escape");
-		Assert.True(Exists("RatingScreen(Clone)"));
+		Run("key Escape", "key Menu");
+		Assert.Single(Player.Objects, o => o.name == "RatingScreen(Clone)");
 	}
 
 	[Fact]

@@ -119,7 +119,7 @@ namespace UnityEngine
 		public GameObject gameObject;
 
 		public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
-		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
+		public string tag { get { return gameObject.tag; } }
 		public Transform transform { get { return gameObject.transform; } }
 
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }

@@ -5,11 +5,6 @@ namespace UnityEngine
 	public struct Vector2
 	{
 		public float x, y;
-
-		public Vector2(float x, float y)
-		{
-			this.x = x; this.y = y;
-		}
 	}
 
 	public struct Vector3
@@ -64,7 +59,6 @@ namespace UnityEngine
 
 		public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
 		public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
-		public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
 		public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
 		public static Vector3 operator *(float d, Vector3 a) { return a * d; }
 		public static Vector3 operator /(Vector3 a, float d) { return new Vector3(a.x / d, a.y / d, a.z / d); }
@@ -92,7 +86,6 @@ namespace UnityEngine
 
 	public struct Rect
 	{
-		public float x, y, width, height;
 	}
 
 	public struct Color
@@ -170,7 +163,7 @@ namespace UnityEngine
 
 	public enum KeyCode { None, Escape, Menu, Home }
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began, Moved, Ended, Canceled }
 
 	public enum RuntimePlatform { LinuxPlayer, IPhonePlayer, Android, WP8Player }
 
