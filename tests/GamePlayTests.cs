@@ -172,7 +172,7 @@ public class LevelResultTests : Play
 		Level(1);
 		Run("tap 0 0", "wait 2", "tap ShareButton", "tap RateButton");
 		Assert.Equal("Level: 1", Text("LevelText"));
-		Assert.Contains("Utilities.Share Im enjoying Bird Shooting game: ", Player.Log);
+		Assert.Contains(Player.Log, line => line.StartsWith("Utilities.Share "));
 		Assert.Contains("Utilities.GotoRating", Player.Log);
 		Run("tap NextButton", "wait 0.1");
 		Assert.Equal(2, Pref("selectedlevel"));

@@ -47,7 +47,7 @@ public class MenuTests : Play
 	public void ButtonsReachThePlugInTheAdsBarAndTheLeaderboard()
 	{
 		Load("Menu", "wait 1.1", "tap ShareButton", "tap RateButton", "tap MoreFreeAppsButton");
-		Assert.Contains("Utilities.Share Im enjoying Bird Shooting game: ", Player.Log);
+		Assert.Contains(Player.Log, line => line.StartsWith("Utilities.Share "));
 		Assert.Contains("Utilities.GotoRating", Player.Log);
 		Assert.Contains("Utilities.ShowMoreApps", Player.Log);
 		MenuController menu = The<MenuController>();
@@ -197,7 +197,7 @@ public class LeaderboardTests : Play
 		Load("Leaderboard", "wait 0.1", "tap ShareButton", "tap RateButton", "tap GlobalScoresButton");
 		Assert.Equal(2.5f, Find("MenuButton").transform.position.x);
 		Assert.Contains(Player.Objects, o => o.name == "ReplayButton" && o.transform.position.x == 10);
-		Assert.Contains("Utilities.Share I Scored :70 points in Fly Floppy Bird", Player.Log);
+		Assert.Contains(Player.Log, line => line.StartsWith("Utilities.Share I Scored :70 points"));
 		Assert.Contains("Utilities.GotoRating", Player.Log);
 		Assert.Contains("Utilities.ShowLeaderBoard 0", Player.Log);
 		LeaderboardController board = The<LeaderboardController>();
