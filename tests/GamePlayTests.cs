@@ -11,13 +11,13 @@ public class GamePlayTests : Play
 	}
 
 	[Fact]
-	public void LoadsTheSelectedLevelWithAShotOfAColourOnTheField()
+	public void LoadsTheSelectedLevelAndShootsEachColourOnTheField()
 	{
-		Level(3);
+		int[] shots = Enumerable.Range(0, 40).Select(i => { Level(3); return Shot().m_type; }).Distinct().OrderBy(t => t).ToArray();
+		Assert.Equal(new[] { 0, 1, 2 }, shots);
 		Assert.Equal("Level: 3", Text("LevelText"));
 		Assert.Equal(16, Player.Objects.Count(o => o.tag == "Bubble"));
 		Assert.NotNull(At(-3.5f, 4.5f));
-		Assert.InRange(Shot().m_type, 0, 2);
 	}
 
 	[Fact]
