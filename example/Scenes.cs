@@ -132,7 +132,7 @@ public static class Scenes
 		Ads();
 		menu.m_helpScreenPrefab = Overlay<HelpScreenController>("HelpScreen", "CloseButton").gameObject;
 		menu.m_loadingScreenPrefab = Overlay<LoadingScreenController>("LoadingScreen").gameObject;
-		menu.m_ratingScreenPrefab = menu.m_ratingScreenWithoutAdsPrefab = Overlay("RatingScreen");
+		menu.m_ratingScreenPrefab = Overlay("RatingScreen");
 	}
 
 	static void LevelSelection()
@@ -165,7 +165,6 @@ public static class Scenes
 		Button("NextButton", 3, -6);
 		levels.m_lockedScreenPrefab = Overlay<LockedInfoScreenController>("LockedScreen").gameObject;
 		levels.m_loadingScreenPrefab = Overlay<LoadingScreenController>("LoadingScreen").gameObject;
-		levels.m_ratingScreenPrefab = Overlay("RatingScreen");
 	}
 
 	static GameObject Bubble(int type, float x, float y, float scale)
@@ -188,7 +187,7 @@ public static class Scenes
 		game.gameObject.AddComponent<AudioSource>();
 		game.m_bCreate = editor;
 		game.m_levelTM = Text("LevelText", "", -2.5f, 7.4f, -1);
-		game.m_ratingScreenPrefab = game.m_ratingScreenWithoutAdsPrefab = Overlay("RatingScreen");
+		game.m_ratingScreenPrefab = Overlay("RatingScreen");
 		if (editor)
 		{
 			game.m_xDistance = game.m_yDistance = 0.5f;
@@ -270,6 +269,5 @@ public static class Scenes
 		Button("ShareButton", -2.5f, -6.5f);
 		Button("RateButton", 0, -6.5f);
 		Button("GlobalScoresButton", 2.5f, -6.5f);
-		board.m_ratingScreenPrefab = board.m_ratingScreenWithoutAdsPrefab = Overlay("RatingScreen");
 	}
 }

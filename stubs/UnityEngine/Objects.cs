@@ -30,14 +30,9 @@ namespace UnityEngine
 		}
 
 		// The object goes at the end of the frame, or once delay seconds have passed.
-		public static void Destroy(Object obj, float delay = 0)
-		{
-			Player.s_destroys.Add(new KeyValuePair<GameObject, float>((GameObject)obj, Time.time + delay));
-		}
-
 		public static void DestroyObject(Object obj, float delay = 0)
 		{
-			Destroy(obj, delay);
+			Player.s_destroys.Add(new KeyValuePair<GameObject, float>((GameObject)obj, Time.time + delay));
 		}
 	}
 
