@@ -800,7 +800,6 @@ public class GameController : MonoBehaviour, LevelInfo
 				{
 					break;
 				}
-				// Forces the exact waypoint, since the last lerp step can stop short of 1.
 				m_newBubble.transform.position = pathGo;
 			}
 		}
