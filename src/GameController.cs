@@ -2124,11 +2124,11 @@ public class GameController : MonoBehaviour, LevelInfo
 			levelString += ":Bubble:" + 
 			bubbleScript.m_type + 
 			"," + 
-			bubble.transform.position.x + 
+			bubble.transform.position.x.ToString(System.Globalization.CultureInfo.InvariantCulture) + 
 			"," + 
-			bubble.transform.position.y + 
+			bubble.transform.position.y.ToString(System.Globalization.CultureInfo.InvariantCulture) + 
 			"," + 
-			bubble.transform.position.z;
+			bubble.transform.position.z.ToString(System.Globalization.CultureInfo.InvariantCulture);
 		}
 		
 		return levelString;
@@ -2179,9 +2179,9 @@ public class GameController : MonoBehaviour, LevelInfo
 			int type = System.Convert.ToInt32(bubbleParameters[0]);
 			// Level files store unscaled coordinates; x and z are scaled by 2 and y by 1.8, so
 			// file row y 3 lands at 5.4.
-			float x = (float)System.Convert.ToDouble(bubbleParameters[1]) * 2.0f;
-			float y = (float)System.Convert.ToDouble(bubbleParameters[2]) * 1.8f;
-			float z = (float)System.Convert.ToDouble(bubbleParameters[3]) * 2.0f;
+			float x = (float)System.Convert.ToDouble(bubbleParameters[1], System.Globalization.CultureInfo.InvariantCulture) * 2.0f;
+			float y = (float)System.Convert.ToDouble(bubbleParameters[2], System.Globalization.CultureInfo.InvariantCulture) * 1.8f;
+			float z = (float)System.Convert.ToDouble(bubbleParameters[3], System.Globalization.CultureInfo.InvariantCulture) * 2.0f;
 
 			GameObject prefab = GetBubblePrefabForType(type);
 			GameObject bubble = (GameObject)Instantiate(prefab,
@@ -2202,16 +2202,16 @@ public class GameController : MonoBehaviour, LevelInfo
 				// Walks from the bubble's x toward m_xStart to decide which of the two row offsets
 				// the top row uses; the equality checks rely on x landing exactly on the step
 				// values.
-				while (tempX > m_xStart)
+				while (tempX >= m_xStart)
 				{
 					if (tempX == m_xStart)
 					{
-						m_currentStartX = m_xStart2;
+						m_currentStartX = m_xStart;
 					}
 					
 					if (tempX == m_xStart2)
 					{
-						m_currentStartX = m_xStart;
+						m_currentStartX = m_xStart2;
 					}
 					
 					tempX -= m_xDistance;

@@ -58,6 +58,10 @@ public class LevelStatusScreenController : MonoBehaviour {
 	// Update is called once per frame
 	void Update () 
 	{
+        if (m_bPause)
+        {
+            return;
+        }
         // Escape or Home replays the current level.
         if (Input.GetKeyDown(KeyCode.Escape) || Input.GetKeyDown(KeyCode.Home))
 		{

@@ -403,6 +403,7 @@ public class LevelsController : MonoBehaviour {
 		
 		
 		ResetAllButtons();
+		m_button = null;
 	}
 	
 	

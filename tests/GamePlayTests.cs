@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -18,6 +19,19 @@ public class GamePlayTests : Play
 		Assert.Equal("Level: 3", Text("LevelText"));
 		Assert.Equal(16, Player.Objects.Count(o => o.tag == "Bubble"));
 		Assert.NotNull(At(-3.5f, 4.5f));
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = Comma();
+		try { Level(3); } finally { CultureInfo.CurrentCulture = culture; }
+		Assert.NotNull(At(-3.5f, 4.5f));
+	}
+
+	// A device locale that writes 1,5 for one and a half.
+	static CultureInfo Comma()
+	{
+		CultureInfo culture = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+		culture.NumberFormat.NumberDecimalSeparator = ",";
+		culture.NumberFormat.NumberGroupSeparator = ".";
+		return culture;
 	}
 
 	[Fact]
@@ -81,6 +95,10 @@ public class GamePlayTests : Play
 			Run(wait, "tap 0 0", "wait 0.5");
 			Assert.Equal(new Vector3(-0.5f, 4.5f, 0), shot.transform.position);
 		}
+		Level(904, ":Bubble:0,-1.5,3,0:Bubble:0,1.5,3,0");
+		Bubble second = Shot();
+		Run("tap 0 0", "wait 0.5");
+		Assert.Equal(new Vector3(0, 4.5f, 0), second.transform.position);
 	}
 
 	[Fact]
@@ -129,6 +147,9 @@ public class GamePlayTests : Play
 		Run("drag Bubble2 -1.7 3.1", "drag Bubble0 -1.5 2.5");
 		LevelInfo level = The<GameController>();
 		Assert.Equal(":Bubble:2,-1.75,3,0:Bubble:0,-1.5,2.5,0", level.GetAsString());
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = Comma();
+		try { Assert.Equal(":Bubble:2,-1.75,3,0:Bubble:0,-1.5,2.5,0", level.GetAsString()); } finally { CultureInfo.CurrentCulture = culture; }
 		Run("drag " + blue.name + " 3 -5");
 		Assert.Equal(":Bubble:0,-1.5,2.5,0", level.GetAsString());
 	}
