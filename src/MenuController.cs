@@ -35,9 +35,9 @@ public class MenuController : MonoBehaviour {
 		
 		
 		// The ads object is optional; m_customAds stays null when none is tagged.
-		GameObject j = GameObject.FindGameObjectWithTag("TGCustomAds");
+		GameObject customAdsObject = GameObject.FindGameObjectWithTag("TGCustomAds");
 		
-		m_customAds = (j == null ? null : j.GetComponent<TGCustomAds>());	
+		m_customAds = (customAdsObject == null ? null : customAdsObject.GetComponent<TGCustomAds>());	
 		
 		
 		if (m_customAds != null) {
