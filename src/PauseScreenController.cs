@@ -172,11 +172,11 @@ public class PauseScreenController : MonoBehaviour {
 		}
 		
 		
-		GameObject[] buttons2 = GameObject.FindGameObjectsWithTag("Button");
+		GameObject[] buttons = GameObject.FindGameObjectsWithTag("Button");
 			
-		for (int i = 0; i < buttons2.Length; i++) {
+		for (int i = 0; i < buttons.Length; i++) {
 			
-			ButtonState button = buttons2[i].GetComponent<ButtonState>();
+			ButtonState button = buttons[i].GetComponent<ButtonState>();
 			
 			if (button != null) {
 				button.TouchUp();	
