@@ -87,8 +87,8 @@ public class LevelsController : MonoBehaviour {
 		
 		GameObject title = m_currentLevelImageGroup.transform.FindChild("LevelsGroupTitle").gameObject;
 		// The last page can be short: with 200 levels, start 193 gives end 200, not 216.
-		int m_endNumber = (m_currentStartNumber + 23 > m_maxLevelNumber ? m_maxLevelNumber : m_currentStartNumber + 23 ); 
-		title.GetComponent<TextMesh>().text = "(" + m_currentStartNumber + "-" + m_endNumber + ") of " + m_maxLevelNumber; 
+		int endNumber = (m_currentStartNumber + 23 > m_maxLevelNumber ? m_maxLevelNumber : m_currentStartNumber + 23 ); 
+		title.GetComponent<TextMesh>().text = "(" + m_currentStartNumber + "-" + endNumber + ") of " + m_maxLevelNumber; 
 	}
 	
 	private void LoadNext() {
@@ -167,8 +167,8 @@ public class LevelsController : MonoBehaviour {
 		
 		
 		GameObject title = m_currentLevelImageGroup.transform.FindChild("LevelsGroupTitle").gameObject;
-		int m_endNumber = (m_currentStartNumber + 23 > m_maxLevelNumber ? m_maxLevelNumber : m_currentStartNumber + 23 ); 
-		title.GetComponent<TextMesh>().text = "(" + m_currentStartNumber + "-" + m_endNumber + ") of " + m_maxLevelNumber; 
+		int endNumber = (m_currentStartNumber + 23 > m_maxLevelNumber ? m_maxLevelNumber : m_currentStartNumber + 23 ); 
+		title.GetComponent<TextMesh>().text = "(" + m_currentStartNumber + "-" + endNumber + ") of " + m_maxLevelNumber; 
 	}
 	
 	
