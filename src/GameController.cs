@@ -135,12 +135,12 @@ public class GameController : MonoBehaviour, LevelInfo
 				while (currentX < xEnd)
 				{
 					
-					GameObject bubble = (GameObject)Instantiate(m_tilePrefab,
+					GameObject tile = (GameObject)Instantiate(m_tilePrefab,
 												new Vector3(currentX, currentY, m_tilePrefab.transform.position.z),
 												m_tilePrefab.transform.rotation);
 						
-					bubble.transform.parent = m_tileContainer.transform;
-					m_tiles.Add(bubble);
+					tile.transform.parent = m_tileContainer.transform;
+					m_tiles.Add(tile);
 						
 					currentX += m_xDistance;
 				}
