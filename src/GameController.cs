@@ -62,7 +62,7 @@ public class GameController : MonoBehaviour, LevelInfo
 	private ArrayList m_bubblesForElimination = new ArrayList();
 	private ArrayList m_bubblesToCheck = new ArrayList();
 	private ArrayList m_bubblesTracedForDangling = new ArrayList();
-	private ArrayList m_allowedBubbleMaterials = new ArrayList();
+	private ArrayList m_allowedBubbleTypes = new ArrayList();
 	private ArrayList m_tiles = new ArrayList();
 	private GameObject m_newBubble;
 	private bool m_bGameOver;
@@ -919,9 +919,9 @@ public class GameController : MonoBehaviour, LevelInfo
 	
 	private void CreateNewBubble()
 	{
-		// Assumes m_allowedBubbleMaterials is non-empty; BubbleHit only calls this while m_bubbles
+		// Assumes m_allowedBubbleTypes is non-empty; BubbleHit only calls this while m_bubbles
 		// still holds bubbles.
-		int type = (int)m_allowedBubbleMaterials[TGUnityUtilities.RandomNumber(0, m_allowedBubbleMaterials.Count - 1)];
+		int type = (int)m_allowedBubbleTypes[TGUnityUtilities.RandomNumber(0, m_allowedBubbleTypes.Count - 1)];
 		GameObject bubblePrefab = GetBubblePrefabForType(type);
 		
 		m_newBubble = (GameObject)Instantiate (bubblePrefab, 
@@ -1680,15 +1680,15 @@ public class GameController : MonoBehaviour, LevelInfo
 	/// </summary>
 	private void RecalculateAllowedBubblesTypes()
 	{
-		m_allowedBubbleMaterials.Clear();
+		m_allowedBubbleTypes.Clear();
 		for (int i = 0; i < m_bubbles.Count; ++i)
 		{
 			GameObject bubble = (GameObject)m_bubbles[i];
 			int type = bubble.GetComponent<Bubble>().m_type;
 			bool bAdd = true;
-			for (int j = 0; j < m_allowedBubbleMaterials.Count; ++j)
+			for (int j = 0; j < m_allowedBubbleTypes.Count; ++j)
 			{
-				if (type == (int)m_allowedBubbleMaterials[j])
+				if (type == (int)m_allowedBubbleTypes[j])
 				{
 					bAdd = false;
 					break;
@@ -1697,7 +1697,7 @@ public class GameController : MonoBehaviour, LevelInfo
 			
 			if (bAdd)
 			{
-				m_allowedBubbleMaterials.Add(type);
+				m_allowedBubbleTypes.Add(type);
 			}
 		}
 	}
