@@ -2254,8 +2254,8 @@ public class GameController : MonoBehaviour, LevelInfo
 	
 	public void celebration()
 	{
-		GameObject newBubble = (GameObject)Instantiate (m_farewell, 
-									 m_farewell.transform.position, 
-									 m_farewell.transform.rotation);
+		Instantiate (m_farewell, 
+					 m_farewell.transform.position, 
+					 m_farewell.transform.rotation);
 	}	
 }
