@@ -1008,14 +1008,14 @@ public class GameController : MonoBehaviour, LevelInfo
 		
 			if (collidedGameObject.transform.position.y > contactPoint.y)
 			{
-				topOrBottomWhereContactIs = 1;//Top
+				topOrBottomWhereContactIs = 1;//Bottom
 			}
 			else
 			{
-				topOrBottomWhereContactIs = 2;//Bottom
+				topOrBottomWhereContactIs = 2;//Top
 			}
 			
-			// A contact below a bubble that sits on the top row is treated as a top contact, so
+			// A contact above a bubble that sits on the top row is treated as a bottom contact, so
 			// placement never goes above the top row.
 			if (topOrBottomWhereContactIs == 2)
 			{
@@ -1025,49 +1025,49 @@ public class GameController : MonoBehaviour, LevelInfo
 				}
 			}
 			
-			//TopLeft
-			Vector3 suggestedTopLeft = new Vector3(collidedGameObject.transform.position.x - m_xDistance / 2.0f,
-											   collidedGameObject.transform.position.y - m_yDistance,
-											   m_newBubble.transform.position.z);
-			GameObject gotBubbleTopLeft = GetBubbleAtPosition(suggestedTopLeft);
-				
-			
-			//TopRight
-			Vector3 suggestedTopRight = new Vector3(collidedGameObject.transform.position.x + m_xDistance / 2.0f,
-											   collidedGameObject.transform.position.y - m_yDistance,
-											   m_newBubble.transform.position.z);
-			GameObject gotBubbleTopRight = GetBubbleAtPosition(suggestedTopRight);
-		
 			//BottomLeft
-			Vector3 suggestedBottomLeft = new Vector3(collidedGameObject.transform.position.x - m_xDistance,
-											   collidedGameObject.transform.position.y,
+			Vector3 suggestedBottomLeft = new Vector3(collidedGameObject.transform.position.x - m_xDistance / 2.0f,
+											   collidedGameObject.transform.position.y - m_yDistance,
 											   m_newBubble.transform.position.z);
 			GameObject gotBubbleBottomLeft = GetBubbleAtPosition(suggestedBottomLeft);
-		
+				
+			
 			//BottomRight
-			Vector3 suggestedBottomRight = new Vector3(collidedGameObject.transform.position.x + m_xDistance,
-											   collidedGameObject.transform.position.y,
+			Vector3 suggestedBottomRight = new Vector3(collidedGameObject.transform.position.x + m_xDistance / 2.0f,
+											   collidedGameObject.transform.position.y - m_yDistance,
 											   m_newBubble.transform.position.z);
 			GameObject gotBubbleBottomRight = GetBubbleAtPosition(suggestedBottomRight);
 		
-			//TopTopLeft
-			Vector3 suggestedTopTopLeft = new Vector3(collidedGameObject.transform.position.x - m_xDistance / 2.0f,
+			//SideLeft
+			Vector3 suggestedSideLeft = new Vector3(collidedGameObject.transform.position.x - m_xDistance,
+											   collidedGameObject.transform.position.y,
+											   m_newBubble.transform.position.z);
+			GameObject gotBubbleSideLeft = GetBubbleAtPosition(suggestedSideLeft);
+		
+			//SideRight
+			Vector3 suggestedSideRight = new Vector3(collidedGameObject.transform.position.x + m_xDistance,
+											   collidedGameObject.transform.position.y,
+											   m_newBubble.transform.position.z);
+			GameObject gotBubbleSideRight = GetBubbleAtPosition(suggestedSideRight);
+		
+			//TopLeft
+			Vector3 suggestedTopLeft = new Vector3(collidedGameObject.transform.position.x - m_xDistance / 2.0f,
 											   collidedGameObject.transform.position.y + m_yDistance,
 											   m_newBubble.transform.position.z);
-			GameObject gotBubbleTopTopLeft = GetBubbleAtPosition(suggestedTopTopLeft);
+			GameObject gotBubbleTopLeft = GetBubbleAtPosition(suggestedTopLeft);
 		
-			//TopTopRight
-			Vector3 suggestedTopTopRight = new Vector3(collidedGameObject.transform.position.x + m_xDistance / 2.0f,
+			//TopRight
+			Vector3 suggestedTopRight = new Vector3(collidedGameObject.transform.position.x + m_xDistance / 2.0f,
 											   collidedGameObject.transform.position.y + m_yDistance,
 											   m_newBubble.transform.position.z);
-			GameObject gotBubbleTopTopRight = GetBubbleAtPosition(suggestedTopTopRight);
+			GameObject gotBubbleTopRight = GetBubbleAtPosition(suggestedTopRight);
 		
-			string debugString = "bottomLeft: " + (gotBubbleTopLeft == null).ToString();
-			debugString += "   bottomRight: " + (gotBubbleTopRight == null).ToString();
-			debugString += "   SideLeft: " + (gotBubbleBottomLeft == null).ToString();
-			debugString += "   SideRight: " + (gotBubbleBottomRight == null).ToString();
-			debugString += "   topLeft: " + (gotBubbleTopTopLeft == null).ToString();
-			debugString += "   topRight: " + (gotBubbleTopTopRight == null).ToString();
+			string debugString = "bottomLeft: " + (gotBubbleBottomLeft == null).ToString();
+			debugString += "   bottomRight: " + (gotBubbleBottomRight == null).ToString();
+			debugString += "   SideLeft: " + (gotBubbleSideLeft == null).ToString();
+			debugString += "   SideRight: " + (gotBubbleSideRight == null).ToString();
+			debugString += "   topLeft: " + (gotBubbleTopLeft == null).ToString();
+			debugString += "   topRight: " + (gotBubbleTopRight == null).ToString();
 			
 			// A contact far to one side (more than about 0.71 of m_xDistance horizontally) prefers
 			// the same-row side cell; with m_xDistance 1 that is beyond 0.714.
@@ -1076,16 +1076,16 @@ public class GameController : MonoBehaviour, LevelInfo
 			
 				if (sideWhereContactIs == 1)
 				{
-					if (gotBubbleBottomLeft == null)
+					if (gotBubbleSideLeft == null)
 					{
-						return suggestedBottomLeft;
+						return suggestedSideLeft;
 					}
 				}
 				else
 				{
-					if (gotBubbleBottomRight == null)
+					if (gotBubbleSideRight == null)
 					{
-						return suggestedBottomRight;
+						return suggestedSideRight;
 					}
 				}
 			}
@@ -1096,16 +1096,16 @@ public class GameController : MonoBehaviour, LevelInfo
 			{
 				if (sideWhereContactIs == 1)
 				{
-					if (gotBubbleTopTopLeft == null)
+					if (gotBubbleTopLeft == null)
 					{
-						return suggestedTopTopLeft;
+						return suggestedTopLeft;
 					}
 				}
 				else
 				{
-					if (gotBubbleTopTopRight == null)
+					if (gotBubbleTopRight == null)
 					{
-						return suggestedTopTopRight;
+						return suggestedTopRight;
 					}
 				}
 			}
@@ -1120,16 +1120,16 @@ public class GameController : MonoBehaviour, LevelInfo
 					{
 						if (Mathf.Abs(collidedGameObject.transform.position.x - contactPoint.x) > m_xDistance / 2.0f)
 						{
-							if (gotBubbleBottomLeft == null && gotBubbleTopLeft == null)
+							if (gotBubbleSideLeft == null && gotBubbleBottomLeft == null)
 							{
-								return suggestedBottomLeft;
+								return suggestedSideLeft;
 							}
 						}
 					}
 				
-					if (gotBubbleTopLeft == null)
+					if (gotBubbleBottomLeft == null)
 					{
-						return suggestedTopLeft;
+						return suggestedBottomLeft;
 					}
 					break;
 				case 2:
@@ -1137,16 +1137,16 @@ public class GameController : MonoBehaviour, LevelInfo
 					{
 						if (Mathf.Abs(collidedGameObject.transform.position.x - contactPoint.x) > m_xDistance / 2.0f)
 						{
-							if (gotBubbleBottomRight == null && gotBubbleTopRight == null)
+							if (gotBubbleSideRight == null && gotBubbleBottomRight == null)
 							{
-								return suggestedBottomRight;
+								return suggestedSideRight;
 							}
 						}
 					}
 					
-					if (gotBubbleTopRight == null)
+					if (gotBubbleBottomRight == null)
 					{
-						return suggestedTopRight;
+						return suggestedBottomRight;
 					}
 					break;
 				}
@@ -1161,16 +1161,16 @@ public class GameController : MonoBehaviour, LevelInfo
 					{
 						if (Mathf.Abs(collidedGameObject.transform.position.x - contactPoint.x) > m_xDistance / 2.0f)
 						{
-							if (gotBubbleBottomLeft == null && gotBubbleTopLeft == null)
+							if (gotBubbleSideLeft == null && gotBubbleBottomLeft == null)
 							{
-								return suggestedBottomLeft;
+								return suggestedSideLeft;
 							}
 						}
 					}
 					
-					if (gotBubbleTopTopLeft == null)
+					if (gotBubbleTopLeft == null)
 					{
-						return suggestedTopTopLeft;
+						return suggestedTopLeft;
 					}
 					break;
 				case 2:
@@ -1178,15 +1178,15 @@ public class GameController : MonoBehaviour, LevelInfo
 					{
 						if (Mathf.Abs(collidedGameObject.transform.position.x - contactPoint.x) > m_xDistance / 2.0f)
 						{
-							if (gotBubbleBottomRight == null && gotBubbleTopRight == null)
+							if (gotBubbleSideRight == null && gotBubbleBottomRight == null)
 							{
-								return suggestedBottomRight;
+								return suggestedSideRight;
 							}
 						}
 					}
-					if (gotBubbleTopTopRight == null)
+					if (gotBubbleTopRight == null)
 					{
-						return suggestedTopTopRight;
+						return suggestedTopRight;
 					}
 					break;
 				}
@@ -1194,45 +1194,37 @@ public class GameController : MonoBehaviour, LevelInfo
 			
 			if (sideWhereContactIs == 1)
 			{
-				if (gotBubbleBottomLeft == null && gotBubbleTopLeft == null)
+				if (gotBubbleSideLeft == null && gotBubbleBottomLeft == null)
+				{
+					return suggestedSideLeft;
+				}
+				else if (gotBubbleBottomLeft == null)
 				{
 					return suggestedBottomLeft;
 				}
-				else if (gotBubbleTopLeft == null)
+				else if (gotBubbleBottomRight == null)
 				{
-					return suggestedTopLeft;
-				}
-				else if (gotBubbleTopRight == null)
-				{
-					return suggestedTopRight;
+					return suggestedBottomRight;
 				}
 			}
 			else
 			{
-				if (gotBubbleBottomRight == null && gotBubbleTopRight == null)
+				if (gotBubbleSideRight == null && gotBubbleBottomRight == null)
+				{
+					return suggestedSideRight;
+				}
+				else if (gotBubbleBottomRight == null)
 				{
 					return suggestedBottomRight;
 				}
-				else if (gotBubbleTopRight == null)
+				else if (gotBubbleBottomLeft == null)
 				{
-					return suggestedTopRight;
-				}
-				else if (gotBubbleTopLeft == null)
-				{
-					return suggestedTopLeft;
+					return suggestedBottomLeft;
 				}
 			}
 			
 			// Last resort: any free neighbour in a fixed order.
-			if (gotBubbleTopLeft == null)
-			{
-				return suggestedTopLeft;
-			}
-			else if (gotBubbleTopRight == null)
-			{
-				return suggestedTopRight;
-			}
-			else if (gotBubbleBottomLeft == null)
+			if (gotBubbleBottomLeft == null)
 			{
 				return suggestedBottomLeft;
 			}
@@ -1240,13 +1232,21 @@ public class GameController : MonoBehaviour, LevelInfo
 			{
 				return suggestedBottomRight;
 			}
-			else if (gotBubbleTopTopLeft == null)
+			else if (gotBubbleSideLeft == null)
 			{
-				return suggestedTopTopLeft;
+				return suggestedSideLeft;
 			}
-			else if (gotBubbleTopTopRight == null)
+			else if (gotBubbleSideRight == null)
 			{
-				return suggestedTopTopRight;
+				return suggestedSideRight;
+			}
+			else if (gotBubbleTopLeft == null)
+			{
+				return suggestedTopLeft;
+			}
+			else if (gotBubbleTopRight == null)
+			{
+				return suggestedTopRight;
 			}
 		}
 		
@@ -1316,69 +1316,69 @@ public class GameController : MonoBehaviour, LevelInfo
 				}
 			}
 			
+			//BottomLeft
+			Vector3 suggestedBottomLeft = new Vector3(collidedGameObject.transform.position.x - m_xDistance / 2.0f,
+											   collidedGameObject.transform.position.y - m_yDistance,
+											   m_newBubble.transform.position.z);
+			
+			//BottomRight
+			Vector3 suggestedBottomRight = new Vector3(collidedGameObject.transform.position.x + m_xDistance / 2.0f,
+											   collidedGameObject.transform.position.y - m_yDistance,
+											   m_newBubble.transform.position.z);
+		
+			//SideLeft
+			Vector3 suggestedSideLeft = new Vector3(collidedGameObject.transform.position.x - m_xDistance,
+											   collidedGameObject.transform.position.y,
+											   m_newBubble.transform.position.z);
+		
+			//SideRight
+			Vector3 suggestedSideRight = new Vector3(collidedGameObject.transform.position.x + m_xDistance,
+											   collidedGameObject.transform.position.y,
+											   m_newBubble.transform.position.z);
+		
 			//TopLeft
 			Vector3 suggestedTopLeft = new Vector3(collidedGameObject.transform.position.x - m_xDistance / 2.0f,
-											   collidedGameObject.transform.position.y - m_yDistance,
+											   collidedGameObject.transform.position.y + m_yDistance,
 											   m_newBubble.transform.position.z);
-			
+		
 			//TopRight
 			Vector3 suggestedTopRight = new Vector3(collidedGameObject.transform.position.x + m_xDistance / 2.0f,
-											   collidedGameObject.transform.position.y - m_yDistance,
-											   m_newBubble.transform.position.z);
-		
-			//BottomLeft
-			Vector3 suggestedBottomLeft = new Vector3(collidedGameObject.transform.position.x - m_xDistance,
-											   collidedGameObject.transform.position.y,
-											   m_newBubble.transform.position.z);
-		
-			//BottomRight
-			Vector3 suggestedBottomRight = new Vector3(collidedGameObject.transform.position.x + m_xDistance,
-											   collidedGameObject.transform.position.y,
-											   m_newBubble.transform.position.z);
-		
-			//TopTopLeft
-			Vector3 suggestedTopTopLeft = new Vector3(collidedGameObject.transform.position.x - m_xDistance / 2.0f,
-											   collidedGameObject.transform.position.y + m_yDistance,
-											   m_newBubble.transform.position.z);
-		
-			//TopTopRight
-			Vector3 suggestedTopTopRight = new Vector3(collidedGameObject.transform.position.x + m_xDistance / 2.0f,
 											   collidedGameObject.transform.position.y + m_yDistance,
 											   m_newBubble.transform.position.z);
 		
 			
-			GameObject gotBubbleTopLeft = GetBubbleAtPosition(suggestedTopLeft);
-			GameObject gotBubbleTopRight = GetBubbleAtPosition(suggestedTopRight);
 			GameObject gotBubbleBottomLeft = GetBubbleAtPosition(suggestedBottomLeft);
 			GameObject gotBubbleBottomRight = GetBubbleAtPosition(suggestedBottomRight);
-			GameObject gotBubbleTopTopLeft = GetBubbleAtPosition(suggestedTopTopLeft);
-			GameObject gotBubbleTopTopRight = GetBubbleAtPosition(suggestedTopTopRight);
+			GameObject gotBubbleSideLeft = GetBubbleAtPosition(suggestedSideLeft);
+			GameObject gotBubbleSideRight = GetBubbleAtPosition(suggestedSideRight);
+			GameObject gotBubbleTopLeft = GetBubbleAtPosition(suggestedTopLeft);
+			GameObject gotBubbleTopRight = GetBubbleAtPosition(suggestedTopRight);
 			
 			
 			if (sideWhereContactIs == 1)
 			{
 				if (topOrBottomWhereContactIs == 2 || topOrBottomWhereContactIs == 3)
 				{
-					if (gotBubbleBottomLeft == null)
+					if (gotBubbleSideLeft == null)
 					{
-						PlaceBubbleAt(suggestedBottomLeft);
+						PlaceBubbleAt(suggestedSideLeft);
 					}
 				}
 				
 				if (topOrBottomWhereContactIs == 1 || topOrBottomWhereContactIs == 2)
 				{
-					if (gotBubbleTopLeft == null)
+					if (gotBubbleBottomLeft == null)
 					{
-						PlaceBubbleAt(suggestedTopLeft);
+						PlaceBubbleAt(suggestedBottomLeft);
 						return;
 					}
 				}
 				
 				if (topOrBottomWhereContactIs == 3 || topOrBottomWhereContactIs == 4)
 				{
-					if (gotBubbleTopTopLeft == null)
+					if (gotBubbleTopLeft == null)
 					{
-						PlaceBubbleAt(suggestedTopTopLeft);
+						PlaceBubbleAt(suggestedTopLeft);
 						return;
 					}
 				}
@@ -1388,26 +1388,26 @@ public class GameController : MonoBehaviour, LevelInfo
 			{
 				if (topOrBottomWhereContactIs == 1 || topOrBottomWhereContactIs == 2)
 				{
-					if (gotBubbleTopLeft == null)
+					if (gotBubbleBottomLeft == null)
 					{
-						PlaceBubbleAt(suggestedTopLeft);
+						PlaceBubbleAt(suggestedBottomLeft);
 						return;
 					}
 				}
 				
 				if (topOrBottomWhereContactIs == 2 || topOrBottomWhereContactIs == 3)
 				{
-					if (gotBubbleBottomLeft == null && gotBubbleTopLeft == null)
+					if (gotBubbleSideLeft == null && gotBubbleBottomLeft == null)
 					{
-						PlaceBubbleAt(suggestedBottomLeft);
+						PlaceBubbleAt(suggestedSideLeft);
 					}
 				}
 				
 				if (topOrBottomWhereContactIs == 3 || topOrBottomWhereContactIs == 4)
 				{
-					if (gotBubbleTopTopLeft == null)
+					if (gotBubbleTopLeft == null)
 					{
-						PlaceBubbleAt(suggestedTopTopLeft);
+						PlaceBubbleAt(suggestedTopLeft);
 						return;
 					}
 				}
@@ -1417,26 +1417,26 @@ public class GameController : MonoBehaviour, LevelInfo
 			{
 				if (topOrBottomWhereContactIs == 1 || topOrBottomWhereContactIs == 2)
 				{
-					if (gotBubbleTopRight == null)
+					if (gotBubbleBottomRight == null)
 					{
-						PlaceBubbleAt(suggestedTopRight);
+						PlaceBubbleAt(suggestedBottomRight);
 						return;
 					}
 				}
 				
 				if (topOrBottomWhereContactIs == 2 || topOrBottomWhereContactIs == 3)
 				{
-					if (gotBubbleBottomRight == null && gotBubbleTopRight == null)
+					if (gotBubbleSideRight == null && gotBubbleBottomRight == null)
 					{
-						PlaceBubbleAt(suggestedBottomRight);
+						PlaceBubbleAt(suggestedSideRight);
 					}
 				}
 				
 				if (topOrBottomWhereContactIs == 3 || topOrBottomWhereContactIs == 4)
 				{
-					if (gotBubbleTopTopRight == null)
+					if (gotBubbleTopRight == null)
 					{
-						PlaceBubbleAt(suggestedTopTopRight);
+						PlaceBubbleAt(suggestedTopRight);
 						return;
 					}
 				}
@@ -1446,26 +1446,26 @@ public class GameController : MonoBehaviour, LevelInfo
 			{
 				if (topOrBottomWhereContactIs == 2 || topOrBottomWhereContactIs == 3)
 				{
-					if (gotBubbleBottomRight == null)
+					if (gotBubbleSideRight == null)
 					{
-						PlaceBubbleAt(suggestedBottomRight);
+						PlaceBubbleAt(suggestedSideRight);
 					}
 				}
 				
 				if (topOrBottomWhereContactIs == 1 || topOrBottomWhereContactIs == 2)
 				{
-					if (gotBubbleTopRight == null)
+					if (gotBubbleBottomRight == null)
 					{
-						PlaceBubbleAt(suggestedTopRight);
+						PlaceBubbleAt(suggestedBottomRight);
 						return;
 					}
 				}
 				
 				if (topOrBottomWhereContactIs == 3 || topOrBottomWhereContactIs == 4)
 				{
-					if (gotBubbleTopTopRight == null)
+					if (gotBubbleTopRight == null)
 					{
-						PlaceBubbleAt(suggestedTopTopRight);
+						PlaceBubbleAt(suggestedTopRight);
 						return;
 					}
 				}
